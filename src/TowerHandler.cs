@@ -78,7 +78,7 @@ public class TowerHandler : MonoBehaviour
 
         // Only a freshly built base tower starts at level 1 and counts its build cost; augmented
         // replacements get these values through TransferStats.
-        if (towerStatus == MainHandler.TowerStatus.Base)
+        if (towerStatus == MainHandler.TowerStatus.Built)
         {
             level = 1;
             maxExp = CalculateMaxEXP();

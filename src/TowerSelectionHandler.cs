@@ -29,7 +29,7 @@ public class TowerSelectionHandler : MonoBehaviour, IDragHandler, IBeginDragHand
         {
             // The dragged copy is a preview only; it is destroyed on drag end whether or not a
             // real tower gets placed.
-            tower = Instantiate(main.GetPrefab(towerType, MainHandler.TowerLevel.T1), new Vector3(main.mousePos.x, 1.5f, main.mousePos.z), Quaternion.identity) as GameObject;
+            tower = Instantiate(main.GetPrefab(towerType, 0), new Vector3(main.mousePos.x, 1.5f, main.mousePos.z), Quaternion.identity) as GameObject;
             main.uiHandler.uiStatus = MainHandler.UIStatus.Dragging;
         }
         main.mapHandler.OpenRectHandler(null, -1);
@@ -66,9 +66,9 @@ public class TowerSelectionHandler : MonoBehaviour, IDragHandler, IBeginDragHand
         {
             // MoneyCalculator deducts the cost as a side effect, so it must stay last in this
             // condition: money is spent only when every other check has passed.
-            if (main.mapHandler.mapArray[x, y] == 1 && main.build && main.usedCapacity < main.maxCapacity && main.maxCapacity > 0 && main.uiHandler.MoneyCalculator(main.GetPrefab(towerType, MainHandler.TowerLevel.T1).GetComponent<TowerHandler>().cost))
+            if (main.mapHandler.mapArray[x, y] == 1 && main.build && main.usedCapacity < main.maxCapacity && main.maxCapacity > 0 && main.uiHandler.MoneyCalculator(main.GetPrefab(towerType, 0).GetComponent<TowerHandler>().cost))
             {
-                main.mapHandler.InstantiateTower(main.GetPrefab(towerType, MainHandler.TowerLevel.T1), x, y, 1.5f);
+                main.mapHandler.InstantiateTower(main.GetPrefab(towerType, 0), x, y, 1.5f);
                 // Marking the cell 2 stops a second tower being dropped onto the same cell.
                 main.mapHandler.mapArray[x, y] = 2;
             }
