@@ -90,7 +90,7 @@ public class MainMenuHandler : MonoBehaviour
 
     public void DeleteSave()
     {
-        
+        SaveSystem.DeleteSaveFile(1);
     }
 
     public void PlayAudio(string command)
