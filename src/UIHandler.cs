@@ -131,6 +131,7 @@ public class UIHandler : MonoBehaviour
             UIController();
             CapacityController();
             UIStatusTextHandler();
+            FastForwardDebug();
 
             if (main.debug)
                 debugText.SetActive(true);
