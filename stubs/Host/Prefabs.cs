@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Marks a panel that slides off screen while its Animator bool is not true (what the editor's
-/// open and close clips do). Only the host's `screen` reads it.
+/// open and close clips do): `screen` leaves it out and `tap` and `drag` can't reach it.
 /// </summary>
 public class SlidePanel : MonoBehaviour
 {
