@@ -128,6 +128,10 @@ public class CubeBackButtonHandler : MonoBehaviour, IPointerDownHandler
                 }
                 main.cubeBuildMode = MainHandler.CubeBuildMode.None;
             }
+            else if (main.cubeBuildMode == MainHandler.CubeBuildMode.Upgrade)
+            {
+                main.cubeBuildMode = MainHandler.CubeBuildMode.None;
+            }
             // The pending cost is reset after every press, so the label falls back to "Back".
             main.uiHandler.cubeBuildCost = 0;
             main.PlaySound("back");
