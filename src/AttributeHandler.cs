@@ -137,8 +137,8 @@ public class AttributeHandler : MonoBehaviour {
                 }
                 break;
         }
-        // Cost is recomputed after every change, with 1 after an addition and 2 after a removal.
-        upHandler.CalculateCost(1);
+        // Cost is recomputed on every change, with 1 after an addition and 2 before a removal.
+        upHandler.CalculateCost(1, attributeType - 1);
     }
  
     /// <summary>
@@ -146,6 +146,7 @@ public class AttributeHandler : MonoBehaviour {
     /// with nothing pending changes only the cost recalculation.
     /// </summary>
     public void SubtractAttribute() {
+        upHandler.CalculateCost(2, attributeType - 1);
         switch(towerType) {
             //Cannon
             case MainHandler.Tower.Cannon:
@@ -226,7 +227,6 @@ public class AttributeHandler : MonoBehaviour {
                 }
                 break;
         }
-        upHandler.CalculateCost(2);
     }
  
     /// <summary>

@@ -119,11 +119,11 @@ public class UpgradeHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// type 1 adds and type 2 subtracts the price of the level just reached; any other value leaves
-    /// costHolder unchanged but still recomputes the total. Price is ceil(1.95 * level^1.185 + 10),
-    /// so reaching level 1 costs ceil(11.95) = 12.
+    /// type 1 adds and type 2 subtracts the price of the given row's current level; any other type
+    /// or row leaves costHolder unchanged but still recomputes the total. Price is
+    /// ceil(1.95 * level^1.185 + 10), so reaching level 1 costs ceil(11.95) = 12.
     /// </summary>
-    public void CalculateCost(int type)
+    public void CalculateCost(int type, int row)
     {
         cost = 0;
 
@@ -132,13 +132,13 @@ public class UpgradeHandler : MonoBehaviour
             // An attribute with nothing staged has its running cost dropped to 0.
             if (tempAttributeCounter[i] > 0)
             {
-                if (type == 1)
+                if (type == 1 && i == row)
                 {
                     // Runs after tempAttributeCounter was raised, so the exponent uses the new
                     // level.
                     costHolder[i] += Mathf.CeilToInt(1.95f * Mathf.Pow(towerHandler.attributeCounter[i] + tempAttributeCounter[i], 1.185f) + 10);
                 }
-                else if (type == 2)
+                else if (type == 2 && i == row)
                 {
                     // Runs before tempAttributeCounter is lowered, so this refunds the same price
                     // that was added for that level.
