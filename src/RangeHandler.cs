@@ -26,11 +26,7 @@ public class RangeHandler : MonoBehaviour
         // place here.
         if (tower != null && tower.target == null)
         {
-            tower.targets.RemoveAll(t => t == null);
-            if (tower.targets.Count > 0)
-            {
-                tower.target = tower.targets[0].gameObject;
-            }
+            TakeNextTarget();
         }
     }
 
@@ -105,8 +101,16 @@ public class RangeHandler : MonoBehaviour
 
         if (tower.target == null || tower.target.transform == t)
         {
-            tower.targets.RemoveAll(x => x == null);
-            tower.target = tower.targets.Count > 0 ? tower.targets[0].gameObject : null;
+            TakeNextTarget();
         }
+    }
+
+    /// <summary>
+    /// The first enemy still in range becomes the tower's target, or none.
+    /// </summary>
+    private void TakeNextTarget()
+    {
+        tower.targets.RemoveAll(x => x == null);
+        tower.target = tower.targets.Count > 0 ? tower.targets[0].gameObject : null;
     }
 }
