@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 
 public class UIHandler : MonoBehaviour
 {
@@ -641,6 +642,25 @@ public class UIHandler : MonoBehaviour
         {
             main.mode = MainHandler.Mode.Game;
         }
+    }
+
+    /// <summary>
+    /// Game-over Restart: a new game, as the main menu starts one with no save.
+    /// </summary>
+    public void Restart()
+    {
+        main.PlaySound("confirm");
+        SceneManager.LoadScene(1);
+        PlayerPrefs.SetInt("gameload", 0);
+    }
+
+    /// <summary>
+    /// Game-over Main Menu: back to the main menu.
+    /// </summary>
+    public void Quit()
+    {
+        main.PlaySound("back");
+        SceneManager.LoadScene(0);
     }
 
     /// <summary>

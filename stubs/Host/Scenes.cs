@@ -267,8 +267,8 @@ public static class Scenes
         fastForward.onClick.AddListener(fastForwardHandler.ToggleFastForward);
 
         Text("GameOverText", canvas, "Game Over");
-        Button("GOQuitButton", canvas, "Main Menu");
-        Button("GORestartButton", canvas, "Restart");
+        Button("GOQuitButton", canvas, "Main Menu").onClick.AddListener(ui.Quit);
+        Button("GORestartButton", canvas, "Restart").onClick.AddListener(ui.Restart);
         Text("DebugText", canvas, "Debug Mode");
         Text("UIStatusText", canvas, "");
 

@@ -101,4 +101,20 @@ public class SaveTests : GameTest
         Assert.True(Shown("GOQuitButton"));
         Assert.True(Shown("GORestartButton"));
     }
+
+    [Fact]
+    public void GameOverRestartStartsANewGameAndMainMenuLeavesIt()
+    {
+        NewGame();
+        Main.coreHandler.hp = 1;
+        Run("tap StartButton", "wait 15", "tap GORestartButton", "wait 0.1");
+        Assert.Equal(MainHandler.Mode.Game, Main.mode);
+        Assert.Equal("Wave: 0", TextOf("WaveCounter"));
+        Assert.Equal(100, Main.coreHandler.hp);
+
+        Main.coreHandler.hp = 1;
+        Run("tap StartButton", "wait 15", "tap GOQuitButton", "wait 0.1");
+        Assert.Equal(0, EngineHost.activeScene);
+        Assert.True(Shown("PlayGame"));
+    }
 }
