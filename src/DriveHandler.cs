@@ -38,6 +38,10 @@ public class DriveHandler : MonoBehaviour
                 isMoving = true;
                 // The start position is kept so a rejected drop can snap the drive back.
                 oldPos = transform.position;
+                // The drag target starts at the drive's own cell, so a drop with no move leaves it there.
+                driveX = x;
+                driveY = y;
+                main.mousePos = new Vector3(x, 0f, y);
             }
         }
 	}	
@@ -74,10 +78,6 @@ public class DriveHandler : MonoBehaviour
                     main.mapHandler.mapArray[driveX, driveY] = 3;
                     x = driveX;
                     y = driveY;
-                    // The drag target is reset to 0,0. A later drop with no drag would therefore
-                    // test cell 0,0.
-                    driveX = 0;
-                    driveY = 0;
                 }
                 else
                 {

@@ -162,6 +162,18 @@ public class BuildTests : GameTest
     }
 
     [Fact]
+    public void HardDriveTappedInBuildModeStaysOnItsCell()
+    {
+        NewGame();
+        Cube(0, 0);
+        Cube(3, 1);
+        Run("tap BuildModeToggle", "drag DriveBox 3 1", "click 3 1");
+        Assert.Equal(3, Map.mapArray[3, 1]);
+        Assert.Equal(1, Map.mapArray[0, 0]);
+        Assert.Equal(new Vector3(3f, 1.63f, 1f), Map.driveList[0].transform.position);
+    }
+
+    [Fact]
     public void ShieldGenGoesOntoFreeGroundWithTheHighlight()
     {
         NewGame();
