@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
@@ -453,7 +454,7 @@ public class MapHandler : MonoBehaviour
         {
             selectedTower = newTower;
             // The tower panel follows the new tower; an upgrade menu is bound to its tower when it
-            // is made, so it is opened again for the new one.
+            // is made, so it is opened again for the new one once its Start has added the tier bonus.
             bool menuOpen = false;
             foreach (GameObject rect in infoRectList)
             {
@@ -474,11 +475,20 @@ public class MapHandler : MonoBehaviour
             }
             if (menuOpen)
             {
-                OpenRectHandler(newTower, 3);
+                StartCoroutine(ReopenUpgradeMenu(newTower));
             }
         }
 
         Destroy(tower);
+    }
+
+    private IEnumerator ReopenUpgradeMenu(GameObject newTower)
+    {
+        yield return null;
+        if (newTower != null && selectedTower == newTower)
+        {
+            OpenRectHandler(newTower, 3);
+        }
     }
 
     #endregion Placing

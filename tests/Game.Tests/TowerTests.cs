@@ -68,6 +68,21 @@ public class TowerTests : GameTest
     }
 
     [Fact]
+    public void AMenuOpenAtATierUpFollowsTheNewTowerAndKeepsItsBonusOnConfirm()
+    {
+        TowerHandler old = OpenUpgradeMenu(1);
+        old.level = 9;
+        old.maxExp = 2160;
+        old.exp = 2160;
+        Run("wait 1", "tap Row2/AddButton", "tap ConfirmButton");
+
+        TowerHandler tower = Map.GetTower(4, 5).GetComponent<TowerHandler>();
+        Assert.Equal(10, tower.level);
+        Assert.Equal(1.6f, tower.fireRate, 4);
+        Assert.Equal(15.65f, tower.damage, 4);
+    }
+
+    [Fact]
     public void TheMenuStagesPointsRefusesBackWhileACostIsPendingAndConfirmApplies()
     {
         TowerHandler tower = OpenUpgradeMenu(3);
@@ -138,8 +153,6 @@ public class TowerTests : GameTest
         Assert.Equal("Cost: $12", TextOf("CostBox"));
     }
 
-    // Fails: UpgradeHandler.CalculateCost re-prices every staged row on each press, and
-    // AttributeHandler.SubtractAttribute lowers the counter before CalculateCost(2) refunds.
     [Fact]
     public void EachPointCostsThePriceOfItsLevelAndTakingItBackRefundsThatPrice()
     {
