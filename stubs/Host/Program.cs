@@ -21,5 +21,7 @@ public static class Program
                 Console.WriteLine(output);
             }
         }
+        // The end of input quits too.
+        GameHost.Run("quit");
     }
 }

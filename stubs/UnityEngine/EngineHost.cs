@@ -155,7 +155,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Forgets everything but persistentDataPath.</summary>
+        /// <summary>Forgets everything but persistentDataPath, and reads the PlayerPrefs kept there.</summary>
         public static void Reset()
         {
             ClearScene();
@@ -169,7 +169,7 @@ namespace UnityEngine
             building = false;
             Time.Reset();
             Input.Reset();
-            PlayerPrefs.DeleteAll();
+            PlayerPrefs.Load();
             Random.Reseed();
             mousePosition = Vector3.zero;
             mouseHeld = false;

@@ -1,5 +1,8 @@
 // Stand-in for the Unity engine: input, application, player prefs, scenes, animator, audio.
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -41,17 +44,50 @@ namespace UnityEngine
         public static string persistentDataPath => EngineHost.persistentDataPath;
     }
 
-    /// <summary>Kept in memory only.</summary>
+    /// <summary>Read from a file in the persistent data folder at start (EngineHost.Reset) and written
+    /// there by Save when the player quits, as Unity keeps them between runs.</summary>
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        static string FilePath => Path.Combine(Application.persistentDataPath, "playerprefs.txt");
 
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static void SetInt(string key, int value) => values[key] = value;
         public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static void SetFloat(string key, float value) => values[key] = value;
-        public static void DeleteAll() => values.Clear();
+
+        /// <summary>Forgets the values in memory and reads those the last quit wrote, if any: a line
+        /// "key TAB int|float TAB value" each.</summary>
+        internal static void Load()
+        {
+            values.Clear();
+            if (!File.Exists(FilePath))
+            {
+                return;
+            }
+            foreach (string line in File.ReadAllLines(FilePath))
+            {
+                string[] parts = line.Split('\t');
+                if (parts.Length == 3)
+                {
+                    values[parts[0]] = parts[1] == "int"
+                        ? int.Parse(parts[2], CultureInfo.InvariantCulture)
+                        : (object)float.Parse(parts[2], CultureInfo.InvariantCulture);
+                }
+            }
+        }
+
+        public static void Save()
+        {
+            var lines = new List<string>();
+            foreach (KeyValuePair<string, object> pair in values)
+            {
+                lines.Add(pair.Key + "\t" + (pair.Value is int ? "int" : "float") + "\t" + Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
+            }
+            File.WriteAllLines(FilePath, lines);
+        }
     }
 
     /// <summary>Bool and float parameters; the host can hang events on a bool taking a value, as a clip's

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -11,7 +10,7 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
-    public void SettingsOpenCloseAndKeepTheMuteTogglesInPlayerPrefs()
+    public void SettingsOpenCloseAndKeepTheMuteTogglesInPlayerPrefsOverARestart()
     {
         NewGame();
         Assert.DoesNotContain("SettingsTitle", Run("screen"));
@@ -25,9 +24,10 @@ public class SettingsTests : GameTest
         Assert.Equal(0, PlayerPrefs.GetInt("ingamesound"));
         Assert.Equal(0, PlayerPrefs.GetInt("uisound"));
 
-        // The next game scene reads them back.
-        SceneManager.LoadScene(1);
-        Run("wait 0.1");
+        // Quit and start again with the same save folder: the game reads them back.
+        Run("quit");
+        GameHost.Start(saveDir);
+        NewGame();
         Assert.True(IsOn("MuteMusic") && IsOn("MuteInGame") && IsOn("MuteUI"));
         Run("tap SettingsButton", "tap MuteUI", "tap CloseButton");
         Assert.Equal(1, PlayerPrefs.GetInt("uisound"));
