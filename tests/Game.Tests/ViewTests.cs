@@ -76,7 +76,7 @@ public class ViewTests : GameTest
     }
 
     [Fact]
-    public void NavMeshIsBuiltFromTaggedMeshesAndRebuiltInCubeBuildMode()
+    public void NavMeshIsBuiltFromTaggedMeshesRebuiltInCubeBuildModeAndEnemiesGoRoundAWall()
     {
         NewGame();
         NavMeshData data = Map.navMeshData;
@@ -91,6 +91,21 @@ public class ViewTests : GameTest
         Assert.Contains(data.sources, s => s.transform.m03 == 4f && s.transform.m13 == 1f && s.transform.m23 == 4f);
         Run("tap CubeBuildUndo", "wait 0.1");
         Assert.Equal(108, data.sources.Count);
+
+        // A wall on x = 4, rows 0 to 6: the way lies through rows 7 and 8.
+        Run("tap DragBuild", "mousedrag 4 0 4 6", "tap CubeBuildBack", "tap CubeBuildBack", "tap BuildModeToggle", "tap StartButton");
+        bool roundTheWall = false;
+        for (int frame = 0; frame < 600; frame++)
+        {
+            EngineHost.Frame();
+            foreach (GameObject enemy in Main.waveHandler.enemyList)
+            {
+                Vector3 p = enemy.transform.position;
+                Assert.False(System.Math.Abs(p.x - 4f) < 0.45f && p.z < 6.45f);
+                roundTheWall |= System.Math.Abs(p.x - 4f) < 0.5f && p.z > 6.5f;
+            }
+        }
+        Assert.True(roundTheWall);
     }
 
     [Theory]
