@@ -22,6 +22,9 @@ public static class Program
             }
         }
         // The end of input quits too.
-        GameHost.Run("quit");
+        if (!GameHost.quit)
+        {
+            GameHost.Run("quit");
+        }
     }
 }

@@ -63,11 +63,12 @@ namespace UnityEngine
         internal static void Load()
         {
             values.Clear();
-            if (!File.Exists(FilePath))
+            string path = FilePath;
+            if (!File.Exists(path))
             {
                 return;
             }
-            foreach (string line in File.ReadAllLines(FilePath))
+            foreach (string line in File.ReadAllLines(path))
             {
                 string[] parts = line.Split('\t');
                 if (parts.Length == 3)
