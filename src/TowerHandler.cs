@@ -713,9 +713,7 @@ public class TowerHandler : MonoBehaviour
                 }
                 else if (script.enemyType == MainHandler.EnemyType.Worm)
                 {
-                    // For Worm kills the bonus uses base +1 while the main term uses +2, so the
-                    // two parts use different bases.
-                    AddEXP(Mathf.CeilToInt((Mathf.FloorToInt((0.095f * Mathf.Pow(main.wave, 1.85f)) + 1) * 0.05f) + Mathf.FloorToInt((0.095f * Mathf.Pow(main.wave, 1.85f)) + 2)));
+                    AddEXP(Mathf.CeilToInt((Mathf.FloorToInt((0.095f * Mathf.Pow(main.wave, 1.85f)) + 2) * 0.05f) + Mathf.FloorToInt((0.095f * Mathf.Pow(main.wave, 1.85f)) + 2)));
                 }
             }
             else
