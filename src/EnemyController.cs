@@ -326,9 +326,10 @@ public class EnemyController : MonoBehaviour
         {
             if (!reached)
             {
-                // A Ghost flies straight through everything and ignores the navmesh.
+                // A Ghost flies straight through everything and ignores the navmesh; it moves at
+                // its agent's speed, which carries a slow.
                 transform.forward = Vector3.RotateTowards(transform.forward, target - transform.position, Time.deltaTime, 0.0f);
-                transform.position = Vector3.MoveTowards(transform.position, target, movementSpd * Time.deltaTime);
+                transform.position = Vector3.MoveTowards(transform.position, target, _navMeshAgent.speed * Time.deltaTime);
             }
         }
     }
