@@ -460,7 +460,7 @@ public class TowerHandler : MonoBehaviour
             // tier 5 fires one quarter-damage shot at twice the rate.
             if (augamentType == 0 || augamentType == 1)
             {
-                GameObject bulletGO = (GameObject)Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
+                GameObject bulletGO = Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
                 BulletHandler bullet = bulletGO.GetComponent<BulletHandler>();
                 bullet.SetTowerHandler(this);
                 bullet.damage = damage;
@@ -478,8 +478,8 @@ public class TowerHandler : MonoBehaviour
             {
                 Transform firePoint2 = transform.Find("FirePoint2");
 
-                GameObject bulletGO = (GameObject)Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
-                GameObject bulletGO2 = (GameObject)Instantiate(bulletPrefab, firePoint2.position, firePoint2.rotation);
+                GameObject bulletGO = Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
+                GameObject bulletGO2 = Instantiate(bulletPrefab, firePoint2.position, firePoint2.rotation);
                 BulletHandler bullet = bulletGO.GetComponent<BulletHandler>();
                 BulletHandler bullet2 = bulletGO2.GetComponent<BulletHandler>();
 
@@ -505,9 +505,9 @@ public class TowerHandler : MonoBehaviour
                 Transform firePoint2 = transform.Find("FirePoint2");
                 Transform firePoint3 = transform.Find("FirePoint3");
 
-                GameObject bulletGO = (GameObject)Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
-                GameObject bulletGO2 = (GameObject)Instantiate(bulletPrefab, firePoint2.position, firePoint2.rotation);
-                GameObject bulletGO3 = (GameObject)Instantiate(bulletPrefab, firePoint3.position, firePoint3.rotation);
+                GameObject bulletGO = Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
+                GameObject bulletGO2 = Instantiate(bulletPrefab, firePoint2.position, firePoint2.rotation);
+                GameObject bulletGO3 = Instantiate(bulletPrefab, firePoint3.position, firePoint3.rotation);
                 BulletHandler bullet = bulletGO.GetComponent<BulletHandler>();
                 BulletHandler bullet2 = bulletGO2.GetComponent<BulletHandler>();
                 BulletHandler bullet3 = bulletGO3.GetComponent<BulletHandler>();
@@ -538,7 +538,7 @@ public class TowerHandler : MonoBehaviour
             }
             else if (augamentType == 5)
             {
-                GameObject bulletGO = (GameObject)Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
+                GameObject bulletGO = Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
                 BulletHandler bullet = bulletGO.GetComponent<BulletHandler>();
                 bullet.SetTowerHandler(this);
                 bullet.damage = damage / 4f;
@@ -555,7 +555,7 @@ public class TowerHandler : MonoBehaviour
         {
             if (augamentType >= 0 && augamentType < 4)
             {
-                GameObject bulletGO = (GameObject)Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
+                GameObject bulletGO = Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
                 BulletHandler bullet = bulletGO.GetComponent<BulletHandler>();
 
                 bullet.SetTowerHandler(this);
@@ -570,7 +570,7 @@ public class TowerHandler : MonoBehaviour
             }
             else if (augamentType == 4)
             {
-                GameObject bulletGO = (GameObject)Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
+                GameObject bulletGO = Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
 
                 BulletHandler bullet = bulletGO.GetComponent<BulletHandler>();
                 bullet.SetTowerHandler(this);
@@ -597,8 +597,8 @@ public class TowerHandler : MonoBehaviour
             {
                 Transform firePoint2 = transform.Find("FirePoint2");
 
-                GameObject bulletGO = (GameObject)Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
-                GameObject bulletGO2 = (GameObject)Instantiate(bulletPrefab, firePoint2.position, firePoint2.rotation);
+                GameObject bulletGO = Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
+                GameObject bulletGO2 = Instantiate(bulletPrefab, firePoint2.position, firePoint2.rotation);
                 BulletHandler bullet = bulletGO.GetComponent<BulletHandler>();
                 BulletHandler bullet2 = bulletGO2.GetComponent<BulletHandler>();
 

@@ -29,7 +29,7 @@ public class TowerSelectionHandler : MonoBehaviour, IDragHandler, IBeginDragHand
         {
             // The dragged copy is a preview only; it is destroyed on drag end whether or not a
             // real tower gets placed.
-            tower = Instantiate(main.GetPrefab(towerType, 0), new Vector3(main.mousePos.x, 1.5f, main.mousePos.z), Quaternion.identity) as GameObject;
+            tower = Instantiate(main.GetPrefab(towerType, 0), new Vector3(main.mousePos.x, 1.5f, main.mousePos.z), Quaternion.identity);
             main.uiHandler.uiStatus = MainHandler.UIStatus.Dragging;
         }
         main.mapHandler.OpenRectHandler(null, -1);

@@ -44,13 +44,12 @@ public class UpgradeHandler : MonoBehaviour
 
     private void SetAttributes()
     {
-        Component[] attributes = GetComponentsInChildren<AttributeHandler>();
+        AttributeHandler[] attributes = GetComponentsInChildren<AttributeHandler>();
         // One cost slot per attribute; sized 3 to match tempAttributeCounter.
         costHolder = new int[3];
 
-        foreach (Component att in attributes)
+        foreach (AttributeHandler attribute in attributes)
         {
-            AttributeHandler attribute = (AttributeHandler)att;
             attribute.SetUpHandler(this);
             attribute.SetTower(tower);
         }
@@ -61,11 +60,11 @@ public class UpgradeHandler : MonoBehaviour
 
     public void ConfirmAttributes()
     {
-        Component[] attributes = GetComponentsInChildren<AttributeHandler>();
+        AttributeHandler[] attributes = GetComponentsInChildren<AttributeHandler>();
 
-        foreach (Component attribute in attributes)
+        foreach (AttributeHandler attribute in attributes)
         {
-            ((AttributeHandler)attribute).ConfirmAttribute();
+            attribute.ConfirmAttribute();
         }
 
         if (towerHandler.skillPoints <= 0)
@@ -94,11 +93,11 @@ public class UpgradeHandler : MonoBehaviour
 
     public void ResetAttributes()
     {
-        Component[] attributes = GetComponentsInChildren<AttributeHandler>();
+        AttributeHandler[] attributes = GetComponentsInChildren<AttributeHandler>();
 
-        foreach (Component attribute in attributes)
+        foreach (AttributeHandler attribute in attributes)
         {
-            ((AttributeHandler)attribute).ResetAttribute();
+            attribute.ResetAttribute();
         }
 
         for (int i = 0; i < tempAttributeCounter.Length; i++)
