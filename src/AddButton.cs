@@ -33,8 +33,7 @@ public class AddButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
         if(isDown) {
             if(GetComponent<Button>().interactable) {
                 // Real time keeps the hold delay unaffected by Time.timeScale.
-                float a = Time.realtimeSinceStartup - downTime;
-                if(a > 0.3f) {
+                if(Time.realtimeSinceStartup - downTime > 0.3f) {
                     Increment();
                 }
             }

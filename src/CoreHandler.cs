@@ -58,7 +58,6 @@ public class CoreHandler : MonoBehaviour
     {
         // The cost is 750·(lvl−1)² + 100. Level 1 gives 100, level 3 gives 3100, and level 0 also
         // gives 850.
-        int upgradeCost = Mathf.FloorToInt(Mathf.Pow((lvl - 1), 2) * 750) + 100;
-        return upgradeCost;
+        return Mathf.FloorToInt(Mathf.Pow((lvl - 1), 2) * 750) + 100;
     }
 }
