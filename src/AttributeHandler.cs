@@ -283,12 +283,12 @@ public class AttributeHandler : MonoBehaviour {
  
     /// <summary>
     /// Binds the row to a tower and seeds the pending value from its live stat. The TowerHandler is
-    /// looked up on x or its parents. This must run before AddAttribute, SubtractAttribute,
+    /// looked up on _tower or its parents. This must run before AddAttribute, SubtractAttribute,
     /// ConfirmAttribute or ResetAttribute, all of which need towerHandler.
     /// </summary>
-    public void SetTower(GameObject x) {
-        tower = x;
-        towerHandler = x.GetComponentInParent<TowerHandler>();
+    public void SetTower(GameObject _tower) {
+        tower = _tower;
+        towerHandler = _tower.GetComponentInParent<TowerHandler>();
         // The type is cached here. AddAttribute and SubtractAttribute use this cached value, while
         // ConfirmAttribute and ResetAttribute read towerHandler.type.
         towerType = towerHandler.type;
@@ -351,7 +351,7 @@ public class AttributeHandler : MonoBehaviour {
         }
     }
  
-    public void SetUpHandler(UpgradeHandler x) {
-        upHandler = x;
+    public void SetUpHandler(UpgradeHandler _upHandler) {
+        upHandler = _upHandler;
     }
 }

@@ -26,8 +26,8 @@ public class BulletHandler : MonoBehaviour {
         giveExp = _giveExp;
     }
  
-    public void SetTowerHandler(TowerHandler x) {
-        towerHandler = x;
+    public void SetTowerHandler(TowerHandler _towerHandler) {
+        towerHandler = _towerHandler;
     }
  
     private void Update() {

@@ -374,9 +374,9 @@ public class EnemyController : MonoBehaviour
         debuff = Debuff.Slow;
     }
 
-    public void SetID(int x)
+    public void SetID(int _id)
     {
-        id = x;
+        id = _id;
     }
 
     public int GetID()

@@ -428,7 +428,7 @@ public class TowerHandler : MonoBehaviour
         return level * (15 + level) * 10;
     }
 
-    public void AddEXP(int x)
+    public void AddEXP(int amount)
     {
         // Experience is scaled by type: railguns get double, lasers half with integer division, so
         // 1 point gives a laser 0.
@@ -437,16 +437,16 @@ public class TowerHandler : MonoBehaviour
             switch (type)
             {
                 case MainHandler.Tower.Cannon:
-                    exp += x;
+                    exp += amount;
                     break;
                 case MainHandler.Tower.Railgun:
-                    exp += (x * 2);
+                    exp += (amount * 2);
                     break;
                 case MainHandler.Tower.Laser:
-                    exp += (x / 2);
+                    exp += (amount / 2);
                     break;
                 case MainHandler.Tower.Sonic:
-                    exp += x;
+                    exp += amount;
                     break;
             }
         }

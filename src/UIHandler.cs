@@ -589,7 +589,7 @@ public class UIHandler : MonoBehaviour
 
     void BuildBoxHandler()
     {
-        RectTransform _towerRect = buildBox.GetComponent<RectTransform>();
+        RectTransform _buildBoxRect = buildBox.GetComponent<RectTransform>();
         if (main.waveStatus == MainHandler.WaveStatus.Active)
         {
             // While a wave is active the build toggle is forced off, which also ends build mode in
@@ -619,8 +619,8 @@ public class UIHandler : MonoBehaviour
             else
             {
                 // Fixed layout values for the build box when build mode is off.
-                _towerRect.anchoredPosition = new Vector2(-1165, 625);
-                _towerRect.sizeDelta = new Vector2(535, 115);
+                _buildBoxRect.anchoredPosition = new Vector2(-1165, 625);
+                _buildBoxRect.sizeDelta = new Vector2(535, 115);
                 startButton.gameObject.GetComponent<Animator>().SetBool("open", true);
                 autoWaveToggle.gameObject.SetActive(true);
             }
